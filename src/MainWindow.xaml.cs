@@ -18,8 +18,6 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using CPUIDSDKWrapper;
-using HandyControl.Data;
-using HandyControl.Tools.Extension;
 using MiniScreenProject.Model;
 using MiniScreenProject.Properties;
 using MiniScreenProject.UserCtrl;
@@ -133,6 +131,7 @@ public partial class MainWindow : Window
     public ComputerParameter? computerParameter;
 
     private FormsNotifyIcon? notifyIcon;
+    private ManagementEventWatcher? portWatcher;
 
     public MainWindow()
     {
@@ -154,7 +153,7 @@ public partial class MainWindow : Window
         // launches the exe there.
         using (var sw = new StreamWriter(Directory.GetCurrentDirectory() + @"\AutoStart.bat"))
         {
-            sw.WriteLine("cd \"" + Directory.GetCurrentDirectory() + "\"");
+            sw.WriteLine("cd /d \"" + Directory.GetCurrentDirectory() + "\"");
             sw.WriteLine("start \"\" \"SYNOBEX-FAN.exe\"");
         }
     }
@@ -323,7 +322,7 @@ public partial class MainWindow : Window
         var USBDeviceID = "USB\\VID_1A40&PID_0101\\5&31036E8E&0&2";
         var wmi = new ManagementObjectSearcher("Select * From Win32_USBHub");
         var moc = wmi.Get();
-        foreach (var mo in moc)
+        foreach (ManagementObject mo in moc)
         {
             if (mo["DeviceID"].ToString().Contains(USBDeviceID))
             {
@@ -398,6 +397,10 @@ public partial class MainWindow : Window
         pRecipient = Marshal.AllocHGlobal(Marshal.SizeOf(recipient));
         Marshal.StructureToPtr(recipient, pRecipient, false);
         PowerRegisterSuspendResumeNotification(DEVICE_NOTIFY_CALLBACK, ref recipient, ref registrationHandle);
+        portWatcher = new ManagementEventWatcher("SELECT * FROM __InstanceOperationEvent WITHIN 2 " +
+                                                 "WHERE TargetInstance ISA 'Win32_PnPEntity' AND TargetInstance.Name LIKE '%(COM%'");
+        portWatcher.EventArrived += SerialPortChangeEvent;
+        portWatcher.Start();
     }
 
     /// <summary>

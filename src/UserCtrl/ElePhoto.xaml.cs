@@ -1,5 +1,4 @@
 using HandyControl.Controls;
-using HandyControl.Data;
 using Microsoft.Win32;
 using MiniScreenProject.Properties;
 using MiniScreenProject.UserCtrl;

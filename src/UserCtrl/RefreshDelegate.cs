@@ -1,4 +1,3 @@
-using SYNOBEXFANCTL.COMIPC;
 using System.Windows.Controls;
 using Cursor = System.Windows.Input.Cursor;
 using MiniScreenProject.Model;
