@@ -116,7 +116,16 @@ public partial class MainWindow : Window
     private string portName = "";
 
     private static bool isExecuting = false;
-    private static readonly object lockObject = new();
+    /// <summary>
+    /// Held by every picture transfer (the slideshow and the background uploads), so two never mix
+    /// their packets on the port.
+    /// </summary>
+    public static readonly object lockObject = new();
+    /// <summary>
+    /// Held by a background upload for its whole transfer; WriteToSerialPort leaves its frame out
+    /// while it is held.
+    /// </summary>
+    public static readonly object portLock = new();
 
     private static DEVICE_NOTIFY_SUBSCRIBE_PARAMETERS recipient;
 
@@ -160,14 +169,17 @@ public partial class MainWindow : Window
 
     /// <summary>
     /// Uploads a custom background over the serial link: an opening frame, a start frame with the
-    /// image header, the pixel data in 50-byte chunks, and a closing frame. Any exception,
-    /// including a null port, is swallowed.
+    /// image header, the pixel data in 50-byte chunks, and a closing frame. It holds lockObject and
+    /// portLock throughout, so neither the slideshow nor the ticks' frames come in between. Any
+    /// exception, including a null port or a reply that does not come, is swallowed.
     /// </summary>
     public void SetDiyBackground(string tempPicture)
     {
         try
         {
-            using (var fs = new FileStream(tempPicture, FileMode.Open))
+            lock (lockObject)
+            lock (portLock)
+            using (var fs = new FileStream(tempPicture, FileMode.Open, FileAccess.Read))
             {
                 var img = System.Drawing.Image.FromStream(fs);
                 // Only a 960x376 image is accepted, because the header and area below are fixed to
@@ -200,12 +212,11 @@ public partial class MainWindow : Window
                     0xAA, 0x55, 0xAA, 0x55, 0x02, 0x00, 0x00, 0x00, 0x00
                 };
                 _serialPort.Write(packet1.ToArray(), 0, packet1.Count);
-                // Each write blocks until the screen answers with any bytes; the content of the
-                // reply is never checked, and with no reply this loop spins forever on this
-                // thread.
-                while (string.IsNullOrEmpty(_serialPort.ReadExisting()))
-                {
-                }
+                // Each write waits until the screen answers with any bytes, which are all read;
+                // the content of the reply is never checked, and with no reply within the port's
+                // ReadTimeout ReadByte throws and the upload ends.
+                _serialPort.ReadByte();
+                _serialPort.ReadExisting();
 
                 var imgHeader = new lv_img_header_t();
                 imgHeader.cf = 4;
@@ -227,9 +238,8 @@ public partial class MainWindow : Window
                 // Param bytes, so it sits ahead of the area field in the start frame.
                 buffer.InsertRange(8, header.ToList());
                 _serialPort.Write(buffer.ToArray(), 0, buffer.Count);
-                while (string.IsNullOrEmpty(_serialPort.ReadExisting()))
-                {
-                }
+                _serialPort.ReadByte();
+                _serialPort.ReadExisting();
 
                 var bufferSize = 50;
                 var totalSent = 0;
@@ -257,9 +267,8 @@ public partial class MainWindow : Window
                     // 发送数据包
                     _serialPort.Write(packet.ToArray(), 0, packet.Count);
                     totalSent += len;
-                    while (string.IsNullOrEmpty(_serialPort.ReadExisting()))
-                    {
-                    }
+                    _serialPort.ReadByte();
+                    _serialPort.ReadExisting();
                 }
 
                 // This closing frame differs from the opening one only in byte 5 (0x01 instead of
@@ -532,9 +541,9 @@ public partial class MainWindow : Window
     }
 
     /// <summary>
-    /// Opens the port at 1.5 Mbaud with 1 KB buffers, or reopens an existing closed one. It then
-    /// turns the screen on if the switch is set, and re-uploads a saved background on a separate
-    /// thread when its path is rooted.
+    /// Opens the port at 1.5 Mbaud with 1 KB buffers and a 30 s read timeout, or reopens an
+    /// existing closed one. It then turns the screen on if the switch is set, and re-uploads a
+    /// saved background on a separate thread when its path is rooted.
     /// </summary>
     private void OpenSerialPort(string portName)
     {
@@ -546,6 +555,8 @@ public partial class MainWindow : Window
                 _serialPort.ReadBufferSize = 1024;
                 _serialPort.WriteBufferSize = 1024;
                 _serialPort.BaudRate = 1500000;
+                // The picture transfers wait this long for the screen's answer to each packet.
+                _serialPort.ReadTimeout = 30000;
                 _serialPort.Open();
                 if (Settings.Default.SwitchTog)
                     OpenTFT();
@@ -676,13 +687,15 @@ public partial class MainWindow : Window
                     if (display != null)
                         display(computerParameter);
                     var data = new pdate_data_cmd_t();
-                    // Only the integer part before the first '.' is sent; a value outside 0-65535
-                    // or not a number makes Convert throw, and the tick's data is lost.
+                    // Only the integer part before the first '.' is sent; the frequencies keep one
+                    // decimal in the locale's own separator, so they are cut at ',' too. A value
+                    // outside 0-65535 or not a number makes Convert throw, and the tick's data is
+                    // lost.
                     data.CpuTemp = Convert.ToUInt16(computerParameter.CpuTemp?.Split('.')[0]);
-                    data.CpuFreq = Convert.ToUInt16(computerParameter.CpuFreq?.Split('.')[0]);
+                    data.CpuFreq = Convert.ToUInt16(computerParameter.CpuFreq?.Split('.', ',')[0]);
                     data.CpuFan = Convert.ToUInt16(computerParameter.CpuFan?.Split('.')[0]);
                     data.GpuTemp = Convert.ToUInt16(computerParameter.GpuTemp?.Split('.')[0]);
-                    data.GpuFreq = Convert.ToUInt16(computerParameter.GpuFreq?.Split('.')[0]);
+                    data.GpuFreq = Convert.ToUInt16(computerParameter.GpuFreq?.Split('.', ',')[0]);
                     data.GpuFan = Convert.ToUInt16(computerParameter.GpuFan?.Split('.')[0]);
                     data.RamTemp = Convert.ToUInt16(computerParameter.RamTemp?.Split('.')[0]);
                     data.RamFreq = Convert.ToUInt16(computerParameter.RamFreq?.Split('.')[0]);
@@ -836,7 +849,7 @@ public partial class MainWindow : Window
                         break;
                     using (var fs = new FileStream(pict, FileMode.Open, FileAccess.Read))
                     {
-                        var img = System.Drawing.Image.FromStream(fs);
+                        using var img = System.Drawing.Image.FromStream(fs);
 
                         if (img.Width != 960 || img.Height != 376)
                         {
@@ -846,7 +859,7 @@ public partial class MainWindow : Window
                             return;
                         }
 
-                        var rgb565Bitmap = new Bitmap(img);
+                        using var rgb565Bitmap = new Bitmap(img);
                         if (_serialPort == null || !_serialPort.IsOpen)
                             break;
 
@@ -885,9 +898,10 @@ public partial class MainWindow : Window
                         if (_serialPort != null && _serialPort.IsOpen)
                         {
                             _serialPort.Write(buffer.ToArray(), 0, buffer.Count);
-                            while (string.IsNullOrEmpty(_serialPort.ReadExisting()))
-                            {
-                            }
+                            // A reply that does not come within ReadTimeout throws and ends the
+                            // slideshow run.
+                            _serialPort.ReadByte();
+                            _serialPort.ReadExisting();
                         }
                         else
                         {
@@ -919,9 +933,8 @@ public partial class MainWindow : Window
                             {
                                 _serialPort.Write(packet.ToArray(), 0, packet.Count);
                                 totalSent += len;
-                                while (string.IsNullOrEmpty(_serialPort.ReadExisting()))
-                                {
-                                }
+                                _serialPort.ReadByte();
+                                _serialPort.ReadExisting();
                             }
                             else
                             {
@@ -998,12 +1011,23 @@ public partial class MainWindow : Window
         WriteToSerialPort(StructToBytes(cmd));
     }
 
+    /// <summary>
+    /// A frame that comes while a background upload holds portLock is left out, so it cannot land
+    /// between the upload's packets; the ticks send theirs again.
+    /// </summary>
     private static void WriteToSerialPort(byte[] data)
     {
         try
         {
-            if (_serialPort != null && _serialPort.IsOpen)
-                _serialPort.Write(data, 0, data.Length);
+            if (_serialPort != null && _serialPort.IsOpen && Monitor.TryEnter(portLock))
+                try
+                {
+                    _serialPort.Write(data, 0, data.Length);
+                }
+                finally
+                {
+                    Monitor.Exit(portLock);
+                }
         }
         catch (Exception ex)
         {
@@ -1026,7 +1050,7 @@ public partial class MainWindow : Window
             CpuTemp = data.CpuTemp,
             CpuFreq = data.CpuFreq,
             CpuFan = data.CpuFan,
-            GpuTemp = data.CpuTemp == 0 ? (ushort)0 : Convert.ToUInt16(data.CpuTemp - 2),
+            GpuTemp = data.GpuTemp,
             GpuFreq = data.GpuFreq,
             GpuFan = data.GpuFan,
             RamTemp = data.RamTemp,
@@ -1095,9 +1119,9 @@ public partial class MainWindow : Window
         if (_serialPort == null || !_serialPort.IsOpen)
         {
             var VID = "VID_0416&PID_90A1";
-            var searcher =
+            using var searcher =
                 new ManagementObjectSearcher(@"SELECT * FROM Win32_PnPEntity WHERE Caption LIKE '%(COM%'");
-            var hardInfos = searcher.Get();
+            using var hardInfos = searcher.Get();
             foreach (ManagementObject hardInfo in hardInfos)
                 if (hardInfo["DeviceID"].ToString().Contains(VID))
                 {

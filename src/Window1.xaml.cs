@@ -21,11 +21,14 @@ namespace MiniScreenProject
 
         public Window1()
         {
+            InitializeComponent();
             // 初始化定时器
             timer = new DispatcherTimer();
             timer.Interval = TimeSpan.FromSeconds(2); // 每2秒切换一次
             timer.Tick += Timer_Tick;
             timer.Start();
+            // The timer is stopped with the window, so it neither ticks on nor keeps it alive.
+            Closed += (sender, e) => timer.Stop();
         }
 
         private void Timer_Tick(object sender, EventArgs e)

@@ -182,9 +182,9 @@ namespace MiniScreenProject.UserCtrl
 
                     // The stream is opened only long enough to read the dimensions. A wrong size
                     // returns without changing ImgPath.
-                    using (var stream = new FileStream(path, FileMode.Open))
+                    using (var stream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                     {
-                        var image = System.Drawing.Image.FromStream(stream);
+                        using var image = System.Drawing.Image.FromStream(stream);
                         if (image.Width != 960 || image.Height != 376)
                         {
                             HandyControl.Controls.MessageBox.Show("图片分辨率必须为960*376！");
@@ -225,133 +225,152 @@ namespace MiniScreenProject.UserCtrl
 
                 Task.Run(() =>
                 {
-                    // The 2 s delay runs off the UI thread, so the loading overlay can render
-                    // before the dispatcher is tied up by the transfer.
+                    // The 2 s delay lets the loading overlay render. The transfer then runs on this
+                    // worker thread, so the window stays responsive; the controls and messages are
+                    // handed to the dispatcher, and the overlay goes again on every way out.
                     Thread.Sleep(2000);
-                    Dispatcher.Invoke(() =>
+                    try
+                    {
+                        // The locks keep the slideshow and MainWindow's own frames out of the
+                        // transfer.
+                        lock (MainWindow.lockObject)
+                        lock (MainWindow.portLock)
+                        using (FileStream stream = new FileStream(ImgPath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                         {
-                            using (FileStream stream = new FileStream(ImgPath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+                            using var image = System.Drawing.Image.FromStream(stream);
+                            // The size is checked again because ImgPath can be set from an
+                            // earlier selection and the file may have changed since.
+                            if (image.Width != 960 || image.Height != 376)
                             {
-                                var image = System.Drawing.Image.FromStream(stream);
-                                // The size is checked again because ImgPath can be set from an
-                                // earlier selection and the file may have changed since.
-                                if (image.Width != 960 || image.Height != 376)
-                                {
-                                    HandyControl.Controls.MessageBox.Show("图片分辨率必须为960*376！");
-                                    return;
-                                }
-
-                                var bitmap = new Bitmap(image);
-
-                                var rgbArray = GetRGB565ByteArray(bitmap);
-
-                                // These dimensions are hard-coded to match the size check above,
-                                // not read from the bitmap.
-                                var w = 960u;
-                                var h = 376u;
-
-                                var pdateCmdT = new pdate_background_cmd_t
-                                {
-                                    Flag = 0x55aa55aa,
-                                    CmdId = 0x01,
-                                    Param = 0x00,
-                                    Param1 = 0x00,
-                                    Param2 = 0x00,
-                                    area = w * h * 2
-                                };
-
-
-                                var list = new List<byte>
-                                    { 0xAA, 0x55, 0xAA, 0x55, 0x02, 0x00, 0x00, 0x00, 0x00 };
-
-                                // This 9-byte packet opens the transfer, and the device must
-                                // acknowledge it before the header is sent. The end packet at the
-                                // bottom differs only in its sixth byte (0x01).
-                                MainWindow._serialPort.Write(list.ToArray(), 0, list.Count);
-                                while (string.IsNullOrEmpty(MainWindow._serialPort.ReadExisting())) ;
-
-                                var header = new lv_img_header_t
-                                {
-                                    cf = 0x04,
-                                    always_zero = 0,
-                                    reserved = 0,
-                                    h = h,
-                                    w = w
-                                };
-
-                                var bytes = new byte[4];
-                                // Packs the header into 32 bits: cf in bits 0-4, always_zero from
-                                // bit 5, reserved from bit 8, w from bit 10 and h from bit 21. For
-                                // 960×376 this gives 04 00 0F 2F (bytes[2] = 960>>6 = 0x0F plus
-                                // the low byte of 376<<5, which is 0x00; bytes[3] = 376>>3 =
-                                // 0x2F).
-                                bytes[0] = (byte)(header.cf | (header.always_zero << 5) | (header.reserved << 8));
-                                bytes[1] = (byte)((header.reserved >> 2) | (header.w << 2));
-                                bytes[2] = (byte)((header.w >> 6) | (header.h << 5));
-                                bytes[3] = (byte)(header.h >> 3);
-
-
-                                // The sequential layout is 12 bytes: Flag, then CmdId, Param,
-                                // Param1, Param2, then area. Flag 0x55aa55aa serialises
-                                // little-endian as AA 55 AA 55, the same prefix the other packets
-                                // use.
-                                var data = StructToBytes(pdateCmdT).ToList();
-
-                                // Offset 8 puts the 4 header bytes after the four single-byte
-                                // fields and before area, so 16 bytes go out.
-                                data.InsertRange(8, bytes.ToList());
-
-                                // 发送数据到设备
-                                MainWindow._serialPort.Write(data.ToArray(), 0, data.Count);
-                                while (string.IsNullOrEmpty(MainWindow._serialPort.ReadExisting())) ;
-
-                                var packetSize = 50;
-
-                                // At 50 bytes per packet this makes 14439 packets. The last one
-                                // carries only 20 bytes, because size is clamped while i still
-                                // steps by the full packetSize.
-                                for (var i = 0; i < rgbArray.Length;)
-                                {
-                                    var imagePacket = new List<byte>
-                                        { 0xAA, 0x55, 0xAA, 0x55, 0x07, 0x00, 0x00, 0x00 };
-
-                                    // Each packet carries the byte offset of its chunk as 4 bytes
-                                    // in machine byte order, after the 8-byte prefix.
-                                    var a = BitConverter.GetBytes(i);
-
-                                    imagePacket.AddRange(a);
-
-                                    var size = Math.Min(packetSize, rgbArray.Length - i);
-
-                                    var newArray = new byte[size];
-                                    Array.Copy(rgbArray, i, newArray, 0, size);
-
-                                    imagePacket.AddRange(newArray.ToArray());
-
-                                    // 发送数据到设备
-                                    MainWindow._serialPort.Write(imagePacket.ToArray(), 0, imagePacket.Count);
-
-                                    while (string.IsNullOrEmpty(MainWindow._serialPort.ReadExisting())) ;
-
-                                    i += packetSize;
-                                }
-
-
-                                var endList = new List<byte>
-                                    { 0xAA, 0x55, 0xAA, 0x55, 0x02, 0x01, 0x00, 0x00, 0x00 }; // 结束图片传输
-                                // 发送数据到设备
-                                MainWindow._serialPort.Write(endList.ToArray(), 0, endList.Count);
-
-
-                                // Only the path is stored here, and only after the end packet has
-                                // been written.
-                                Settings.Default.DiyBackground = ImgPath;
-                                Img.Visibility = Visibility.Visible;
-                                CustomLoad.Visibility = Visibility.Hidden;
-                                MessageBox.Show("设置保存成功，请在2.86寸TFT彩屏上查看效果！");
+                                Dispatcher.BeginInvoke(new Action(() => HandyControl.Controls.MessageBox.Show("图片分辨率必须为960*376！")));
+                                return;
                             }
+
+                            using var bitmap = new Bitmap(image);
+
+                            var rgbArray = GetRGB565ByteArray(bitmap);
+
+                            // These dimensions are hard-coded to match the size check above,
+                            // not read from the bitmap.
+                            var w = 960u;
+                            var h = 376u;
+
+                            var pdateCmdT = new pdate_background_cmd_t
+                            {
+                                Flag = 0x55aa55aa,
+                                CmdId = 0x01,
+                                Param = 0x00,
+                                Param1 = 0x00,
+                                Param2 = 0x00,
+                                area = w * h * 2
+                            };
+
+
+                            var list = new List<byte>
+                                { 0xAA, 0x55, 0xAA, 0x55, 0x02, 0x00, 0x00, 0x00, 0x00 };
+
+                            // This 9-byte packet opens the transfer, and the device must
+                            // acknowledge it before the header is sent. The end packet at the
+                            // bottom differs only in its sixth byte (0x01). Each reply is read
+                            // whole; one that does not come within the port's ReadTimeout throws.
+                            MainWindow._serialPort.Write(list.ToArray(), 0, list.Count);
+                            MainWindow._serialPort.ReadByte();
+                            MainWindow._serialPort.ReadExisting();
+
+                            var header = new lv_img_header_t
+                            {
+                                cf = 0x04,
+                                always_zero = 0,
+                                reserved = 0,
+                                h = h,
+                                w = w
+                            };
+
+                            var bytes = new byte[4];
+                            // Packs the header into 32 bits: cf in bits 0-4, always_zero from
+                            // bit 5, reserved from bit 8, w from bit 10 and h from bit 21. For
+                            // 960×376 this gives 04 00 0F 2F (bytes[2] = 960>>6 = 0x0F plus
+                            // the low byte of 376<<5, which is 0x00; bytes[3] = 376>>3 =
+                            // 0x2F).
+                            bytes[0] = (byte)(header.cf | (header.always_zero << 5) | (header.reserved << 8));
+                            bytes[1] = (byte)((header.reserved >> 2) | (header.w << 2));
+                            bytes[2] = (byte)((header.w >> 6) | (header.h << 5));
+                            bytes[3] = (byte)(header.h >> 3);
+
+
+                            // The sequential layout is 12 bytes: Flag, then CmdId, Param,
+                            // Param1, Param2, then area. Flag 0x55aa55aa serialises
+                            // little-endian as AA 55 AA 55, the same prefix the other packets
+                            // use.
+                            var data = StructToBytes(pdateCmdT).ToList();
+
+                            // Offset 8 puts the 4 header bytes after the four single-byte
+                            // fields and before area, so 16 bytes go out.
+                            data.InsertRange(8, bytes.ToList());
+
+                            // 发送数据到设备
+                            MainWindow._serialPort.Write(data.ToArray(), 0, data.Count);
+                            MainWindow._serialPort.ReadByte();
+                            MainWindow._serialPort.ReadExisting();
+
+                            var packetSize = 50;
+
+                            // At 50 bytes per packet this makes 14439 packets. The last one
+                            // carries only 20 bytes, because size is clamped while i still
+                            // steps by the full packetSize.
+                            for (var i = 0; i < rgbArray.Length;)
+                            {
+                                var imagePacket = new List<byte>
+                                    { 0xAA, 0x55, 0xAA, 0x55, 0x07, 0x00, 0x00, 0x00 };
+
+                                // Each packet carries the byte offset of its chunk as 4 bytes
+                                // in machine byte order, after the 8-byte prefix.
+                                var a = BitConverter.GetBytes(i);
+
+                                imagePacket.AddRange(a);
+
+                                var size = Math.Min(packetSize, rgbArray.Length - i);
+
+                                var newArray = new byte[size];
+                                Array.Copy(rgbArray, i, newArray, 0, size);
+
+                                imagePacket.AddRange(newArray.ToArray());
+
+                                // 发送数据到设备
+                                MainWindow._serialPort.Write(imagePacket.ToArray(), 0, imagePacket.Count);
+
+                                MainWindow._serialPort.ReadByte();
+                                MainWindow._serialPort.ReadExisting();
+
+                                i += packetSize;
+                            }
+
+
+                            var endList = new List<byte>
+                                { 0xAA, 0x55, 0xAA, 0x55, 0x02, 0x01, 0x00, 0x00, 0x00 }; // 结束图片传输
+                            // 发送数据到设备
+                            MainWindow._serialPort.Write(endList.ToArray(), 0, endList.Count);
+
+
+                            // Only the path is stored here, and only after the end packet has
+                            // been written; it is saved, so the port re-uploads it after a restart.
+                            Settings.Default.DiyBackground = ImgPath;
+                            Settings.Default.Save();
+                            Dispatcher.BeginInvoke(new Action(() => MessageBox.Show("设置保存成功，请在2.86寸TFT彩屏上查看效果！")));
                         }
-                    );
+                    }
+                    catch (Exception ex)
+                    {
+                        Dispatcher.BeginInvoke(new Action(() => MessageBox.Show("设置保存失败：" + ex.Message)));
+                    }
+                    finally
+                    {
+                        Dispatcher.Invoke(() =>
+                        {
+                            Img.Visibility = Visibility.Visible;
+                            CustomLoad.Visibility = Visibility.Hidden;
+                        });
+                    }
                 });
             }
         }

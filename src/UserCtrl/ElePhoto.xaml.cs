@@ -213,8 +213,9 @@ namespace MiniScreenProject.UserCtrl
                         foreach (FileInfo file in directoryInfo.GetFiles())
                         {
                             // Every file in temp is removed, not only jpg files. Files that
-                            // IsFileOccupied reports as occupied are left in place.
-                            if (!IsFileOccupied(file.FullName))
+                            // IsFileOccupied reports as occupied, and the picked ones that are
+                            // already in temp, are left in place.
+                            if (!IsFileOccupied(file.FullName) && !imagePaths.Contains(file.FullName))
                             {
                                 file.Delete();
                             }
@@ -232,8 +233,10 @@ namespace MiniScreenProject.UserCtrl
                                 string destFile = Path.Combine(folderPath1, filename);
 
                                 // Copies are keyed by file name only. Two picks with the same name
-                                // from different folders leave one file, and the later one wins.
-                                File.Copy(image, destFile, true); // 将图片文件拷贝到文件夹中
+                                // from different folders leave one file, and the later one wins. A
+                                // pick that is already in temp stays as it is.
+                                if (destFile != image)
+                                    File.Copy(image, destFile, true); // 将图片文件拷贝到文件夹中
                             }
                         }
                         folderPath1 = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "temp");
@@ -373,9 +376,9 @@ namespace MiniScreenProject.UserCtrl
 
                     // Every file is checked before anything is sent, so one wrong size cancels the
                     // whole batch.
-                    using (FileStream stream = new FileStream(jpgFile, FileMode.Open))
+                    using (FileStream stream = new FileStream(jpgFile, FileMode.Open, FileAccess.Read))
                     {
-                        System.Drawing.Image img = System.Drawing.Image.FromStream(stream);
+                        using System.Drawing.Image img = System.Drawing.Image.FromStream(stream);
                         // 在这里可以对图片进行操作，例如获取图片的宽度和高度等
                         if (img.Width != 960 || img.Height != 376)
                         {
@@ -389,7 +392,16 @@ namespace MiniScreenProject.UserCtrl
                 {
                     Img2.Source = new BitmapImage(new Uri(jpgFile));
                     ImgPath = jpgFile;
-                    sendPicture();
+                    // A reply that does not come, or a port that goes away, ends the batch.
+                    try
+                    {
+                        sendPicture();
+                    }
+                    catch (Exception ex)
+                    {
+                        System.Windows.MessageBox.Show("设置保存失败：" + ex.Message);
+                        return;
+                    }
                 }
             }
         }
@@ -397,9 +409,9 @@ namespace MiniScreenProject.UserCtrl
         {
             Img2.Source = null;
             System.Windows.Media.ImageBrush brush = new System.Windows.Media.ImageBrush();
-            brush.ImageSource = new BitmapImage(new Uri(this.ImgPath, UriKind.Relative));
+            brush.ImageSource = new BitmapImage(new Uri(this.ImgPath, UriKind.Absolute));
             System.Drawing.Bitmap bp1;
-            var imageSource = Img2.Source as BitmapImage;
+            var imageSource = brush.ImageSource as BitmapImage;
             if (imageSource != null)
             {
                 using (MemoryStream stream = new MemoryStream())
@@ -408,7 +420,10 @@ namespace MiniScreenProject.UserCtrl
                     encoder.Frames.Add(BitmapFrame.Create(imageSource));
                     // 使用编码器保存图片
                     encoder.Save(stream);
-                    bp1 = new System.Drawing.Bitmap(stream);
+                    // The copy is taken while the stream is still open, since a Bitmap reads from
+                    // its stream for as long as it lives.
+                    using (System.Drawing.Bitmap saved = new System.Drawing.Bitmap(stream))
+                        bp1 = new System.Drawing.Bitmap(saved);
                 }
             }
             else
@@ -417,6 +432,7 @@ namespace MiniScreenProject.UserCtrl
                 return;
             }
             byte[] imageData = GetRGB565ByteArray(bp1);
+            bp1.Dispose();
             uint imageWidth = 960;
             uint imageHeight = 376;
             pdate_background_cmd_t mybackground = new pdate_background_cmd_t()
@@ -432,12 +448,8 @@ namespace MiniScreenProject.UserCtrl
             // reply content is not checked.
             var data1 = new List<byte>() { 0xaa, 0x55, 0xaa, 0x55, 0x02, 0x00, 0x00, 0x00, 0x00 };
             MainWindow._serialPort.Write(data1.ToArray(), 0, data1.Count);
-            while (true)
-            {
-                if (!string.IsNullOrEmpty(MainWindow._serialPort.ReadExisting()))
-                    break;
-                Thread.Sleep(2);
-            }
+            MainWindow._serialPort.ReadByte();
+            MainWindow._serialPort.ReadExisting();
             Thread.Sleep(10);
             var header = new lv_img_header_t()
             {
@@ -463,14 +475,11 @@ namespace MiniScreenProject.UserCtrl
             // The 4 header bytes go between Param2 and area, making a 16-byte frame.
             message.InsertRange(8, datas.ToList());
 
-            // Each write blocks the calling thread until some reply arrives.
+            // Each write blocks the calling thread until some reply arrives, which is read whole;
+            // with none within the port's ReadTimeout, ReadByte throws.
             MainWindow._serialPort.Write(message.ToArray(), 0, message.Count);
-            while (true)
-            {
-                if (!string.IsNullOrEmpty(MainWindow._serialPort.ReadExisting()))
-                    break;
-                Thread.Sleep(1);
-            }
+            MainWindow._serialPort.ReadByte();
+            MainWindow._serialPort.ReadExisting();
 
             // A chunk frame is 8 lead bytes, a 4-byte offset and up to 59 data bytes, so 71 at
             // most. 721,920 bytes take 12,236 chunks, and the last one holds 55 bytes.
@@ -491,12 +500,8 @@ namespace MiniScreenProject.UserCtrl
                 Thread.Sleep(1);
                 send_pos += bytesRead;
                 // The next chunk is sent only after the device answers this one.
-                while (true)
-                {
-                    if (!string.IsNullOrEmpty(MainWindow._serialPort.ReadExisting()))
-                        break;
-                    Thread.Sleep(1);
-                }
+                MainWindow._serialPort.ReadByte();
+                MainWindow._serialPort.ReadExisting();
             }
             //放入更新缓存指令
             var updatemessage = new List<byte>() { 0xaa, 0x55, 0xaa, 0x55, 0x02, 0x01, 0x00, 0x00, 0x00 };
@@ -516,6 +521,8 @@ namespace MiniScreenProject.UserCtrl
         private void EnterEvent(object sender, System.Windows.DragEventArgs e)
         {
             string[] files = (string[])e.Data.GetData(System.Windows.DataFormats.FileDrop, true);
+            // Data that holds no files, such as text, previews nothing.
+            if (files == null) return;
             string filename = files.FirstOrDefault();
             this.Img.Visibility = Visibility.Collapsed; this.Img2.Visibility = Visibility.Visible;
             Img2.Source = new BitmapImage(new Uri(@filename));//完整地址加载图片
@@ -541,14 +548,22 @@ namespace MiniScreenProject.UserCtrl
             {
                 string[] jpgFiles = Directory.GetFiles(openFileDialog.SelectedPath, "*.jpg");
                 Img.Visibility = Visibility.Collapsed; Img2.Visibility = Visibility.Visible;
-                foreach (string jpgFile in jpgFiles)
+                // The images follow each other every 3 s off the UI thread, so the window stays
+                // responsive and shows each one.
+                Task.Run(() =>
                 {
-                    Thread.Sleep(3000);
-                    BitmapImage bi = new BitmapImage(new Uri(jpgFile));
+                    foreach (string jpgFile in jpgFiles)
+                    {
+                        Thread.Sleep(3000);
+                        Dispatcher.Invoke(() =>
+                        {
+                            BitmapImage bi = new BitmapImage(new Uri(jpgFile));
 
-                    // 将BitmapImage设置为Image控件的Source
-                    Img2.Source = bi;
-                }
+                            // 将BitmapImage设置为Image控件的Source
+                            Img2.Source = bi;
+                        });
+                    }
+                });
             }
         }
         #endregion

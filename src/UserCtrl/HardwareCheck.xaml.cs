@@ -100,9 +100,7 @@ namespace MiniScreenProject.UserCtrl
                 CT4.Text = computer.CpuPower + " W";
                 C4.Value = Convert.ToDouble(computer.CpuPower);
 
-                // The GPU temperature shown is derived from the CPU temperature, e.g. CpuTemp "55"
-                // shows 53.
-                GPUText.Text = (Convert.ToDouble(computer.CpuTemp) - 2).ToString();
+                GPUText.Text = computer.GpuTemp;
                 GT1.Text = computer.GpuUsage + " %";
                 G1.Value = Convert.ToDouble(computer.GpuUsage);
 
