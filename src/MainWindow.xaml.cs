@@ -675,7 +675,7 @@ public partial class MainWindow : Window
                 //监听usb
                 CheckPort();
                 //读取硬件信息
-                ReadCoputerBySdk();
+                ReadComputerBySdk();
 
                 Dispatcher.Invoke(() =>
                 {
@@ -1208,168 +1208,130 @@ public partial class MainWindow : Window
     /// Rebuilds computerParameter from the CPUID SDK on each tick. Values are chosen by sensor
     /// name; when several sensors match, the last one read wins.
     /// </summary>
-    public void ReadCoputerBySdk()
+    public void ReadComputerBySdk()
     {
         computerParameter = new ComputerParameter();
-        float sensorValue;
-        int test = 0;
-        string text = "";
+        int ignoredIndex = 0;
+        string sensorName = "";
         int sensorId = 0;
         int sensorFlags = 0;
-        float num3 = 0f;
+        float value = 0f;
         float minValue = 0f;
         float maxValue = 0f;
-        int devInst;
-        int sensorType;
-        int deviceTypeOrdinal;
         // 获取CPU使用率
-        sensorValue = App.pSDK.GetSensorTypeValue((int)CPUIDSDK_SENSOR_TYPE.SE_Usage, ref test, ref test);
+        var sensorValue = App.pSDK.GetSensorTypeValue((int)CPUIDSDK_SENSOR_TYPE.SE_Usage, ref ignoredIndex, ref ignoredIndex);
         if (Math.Round(sensorValue) >= 0)
-        {
-            var dd2 = Math.Round(sensorValue, 1);
-            var cpuusage = Convert.ToString(dd2);
-            computerParameter.CpuUsage = cpuusage;
-        }
+            computerParameter.CpuUsage = Convert.ToString(Math.Round(sensorValue, 1));
 
         // 获取CPU功耗
-        sensorValue = App.pSDK.GetSensorTypeValue((int)CPUIDSDK_SENSOR_TYPE.SE_Power, ref test, ref test);
+        sensorValue = App.pSDK.GetSensorTypeValue((int)CPUIDSDK_SENSOR_TYPE.SE_Power, ref ignoredIndex, ref ignoredIndex);
         if (App.pSDK.IS_F_DEFINED(sensorValue))
-        {
-            var dd2 = Math.Round(sensorValue, 1);
-            var cpupower = Convert.ToString(dd2);
-            computerParameter.CpuPower = cpupower;
-        }
+            computerParameter.CpuPower = Convert.ToString(Math.Round(sensorValue, 1));
 
-        var index = 0;
-        var index2 = 0;
-        var index3 = 0;
-        var index4 = 0;
-        var index5 = 0;
-        var index7 = 0;
         var numOfDevices = App.pSDK.GetNumberOfDevices();
-        for (devInst = 0; devInst < numOfDevices; devInst++)
+        for (var devInst = 0; devInst < numOfDevices; devInst++)
         {
             App.pSDK.GetDeviceName(devInst);
-            sensorType = App.pSDK.GetNumberOfSensors(devInst, (int)SensorDeviceType.SDT_MAINBOARD);
-
-            deviceTypeOrdinal = 0;
-            bool sensorInfos;
-            for (; deviceTypeOrdinal < sensorType; deviceTypeOrdinal++)
+            var sensorCount = App.pSDK.GetNumberOfSensors(devInst, (int)SensorDeviceType.SDT_MAINBOARD);
+            for (var sensorIndex = 0; sensorIndex < sensorCount; sensorIndex++)
             {
-                sensorInfos = App.pSDK.GetSensorInfos(devInst, deviceTypeOrdinal, (int)SensorDeviceType.SDT_MAINBOARD,
-                    ref sensorId, ref text, ref sensorFlags, ref num3, ref minValue, ref maxValue);
+                var found = App.pSDK.GetSensorInfos(devInst, sensorIndex, (int)SensorDeviceType.SDT_MAINBOARD,
+                    ref sensorId, ref sensorName, ref sensorFlags, ref value, ref minValue, ref maxValue);
 
                 // Sensors reading the SDK's undefined sentinel of -MAX_FLOAT or lower are skipped.
-                if (sensorInfos && num3 > -CPUIDSDK.MAX_FLOAT)
+                if (found && value > -CPUIDSDK.MAX_FLOAT)
                 {
-                    var dd = Convert.ToString(Math.Round(num3, 2));
-                    if (text == "GPU") computerParameter.GpuPower = dd;
-
-                    index7++;
+                    var rounded = Convert.ToString(Math.Round(value, 2));
+                    if (sensorName == "GPU") computerParameter.GpuPower = rounded;
                 }
             }
 
-            sensorType = App.pSDK.GetNumberOfSensors(devInst, (int)SensorDeviceType.SDT_CPU);
-            deviceTypeOrdinal = 0;
-            for (; deviceTypeOrdinal < sensorType; deviceTypeOrdinal++)
+            sensorCount = App.pSDK.GetNumberOfSensors(devInst, (int)SensorDeviceType.SDT_CPU);
+            for (var sensorIndex = 0; sensorIndex < sensorCount; sensorIndex++)
             {
-                sensorInfos = App.pSDK.GetSensorInfos(devInst, deviceTypeOrdinal, (int)SensorDeviceType.SDT_CPU,
-                    ref sensorId, ref text, ref sensorFlags, ref num3, ref minValue, ref maxValue);
+                var found = App.pSDK.GetSensorInfos(devInst, sensorIndex, (int)SensorDeviceType.SDT_CPU,
+                    ref sensorId, ref sensorName, ref sensorFlags, ref value, ref minValue, ref maxValue);
 
-                if (sensorInfos && App.pSDK.IS_F_DEFINED(num3))
+                if (found && App.pSDK.IS_F_DEFINED(value))
                 {
-                    var dd2 = Convert.ToString(Math.Round(num3));
-                    if (text == "Package") computerParameter.CpuTemp = dd2;
+                    var rounded = Convert.ToString(Math.Round(value));
+                    if (sensorName == "Package") computerParameter.CpuTemp = rounded;
 
-                    if (text == "GPU" || text.Contains("E-Cores")) computerParameter.GpuTemp = dd2;
+                    if (sensorName == "GPU" || sensorName.Contains("E-Cores")) computerParameter.GpuTemp = rounded;
 
                     // A value already present in monitor for RamTemp, DiskTemp or GpuFreq stops
                     // the fallback sensor from overwriting it.
-                    if (text == "Core" && !monitor.ContainsKey("RamTemp")) computerParameter.RamTemp = dd2;
-                    if (text == "TMPIN2") computerParameter.RamTemp = dd2;
+                    if (sensorName == "Core" && !monitor.ContainsKey("RamTemp")) computerParameter.RamTemp = rounded;
+                    if (sensorName == "TMPIN2") computerParameter.RamTemp = rounded;
 
-                    if (text == "Assembly" && !monitor.ContainsKey("DiskTemp")) computerParameter.DiskTemp = dd2;
-
-                    index3++;
+                    if (sensorName == "Assembly" && !monitor.ContainsKey("DiskTemp")) computerParameter.DiskTemp = rounded;
                 }
             }
 
-            sensorType = App.pSDK.GetNumberOfSensors(devInst, (int)SensorDeviceType.SDT_FAN);
-            deviceTypeOrdinal = 0;
-            for (; deviceTypeOrdinal < sensorType; deviceTypeOrdinal++)
+            sensorCount = App.pSDK.GetNumberOfSensors(devInst, (int)SensorDeviceType.SDT_FAN);
+            for (var sensorIndex = 0; sensorIndex < sensorCount; sensorIndex++)
             {
-                sensorInfos = App.pSDK.GetSensorInfos(devInst, deviceTypeOrdinal, (int)SensorDeviceType.SDT_FAN,
-                    ref sensorId, ref text, ref sensorFlags, ref num3, ref minValue, ref maxValue);
+                var found = App.pSDK.GetSensorInfos(devInst, sensorIndex, (int)SensorDeviceType.SDT_FAN,
+                    ref sensorId, ref sensorName, ref sensorFlags, ref value, ref minValue, ref maxValue);
 
-                if (sensorInfos && Math.Round(num3) >= 0)
+                if (found && Math.Round(value) >= 0)
                 {
                     // FANIN1 is used for both the CPU fan and the GPU fan.
-                    if (text == "FANIN1")
+                    if (sensorName == "FANIN1")
                     {
-                        var dd2 = Convert.ToString(Math.Round(num3));
-                        computerParameter.CpuFan = dd2;
-                        computerParameter.GpuFan = dd2;
-                        if (index2 == 1) computerParameter.GpuFan = dd2;
+                        var rounded = Convert.ToString(Math.Round(value));
+                        computerParameter.CpuFan = rounded;
+                        computerParameter.GpuFan = rounded;
                     }
-
-                    index2++;
                 }
             }
 
-            sensorType = App.pSDK.GetNumberOfSensors(devInst, (int)SensorDeviceType.SDT_CLOCK);
-            deviceTypeOrdinal = 0;
-            for (; deviceTypeOrdinal < sensorType; deviceTypeOrdinal++)
+            sensorCount = App.pSDK.GetNumberOfSensors(devInst, (int)SensorDeviceType.SDT_CLOCK);
+            for (var sensorIndex = 0; sensorIndex < sensorCount; sensorIndex++)
             {
-                sensorInfos = App.pSDK.GetSensorInfos(devInst, deviceTypeOrdinal, (int)SensorDeviceType.SDT_CLOCK,
-                    ref sensorId, ref text, ref sensorFlags, ref num3, ref minValue, ref maxValue);
+                var found = App.pSDK.GetSensorInfos(devInst, sensorIndex, (int)SensorDeviceType.SDT_CLOCK,
+                    ref sensorId, ref sensorName, ref sensorFlags, ref value, ref minValue, ref maxValue);
 
-                if (!monitor.ContainsKey("GpuFreq") || !(text == "Graphics"))
-                    if (sensorInfos && num3 > 0)
+                if (!monitor.ContainsKey("GpuFreq") || sensorName != "Graphics")
+                    if (found && value > 0)
                     {
-                        var dd2 = Convert.ToString(Math.Round(num3, 1));
-                        if (text.Contains("Core")) computerParameter.CpuFreq = dd2;
+                        var rounded = Convert.ToString(Math.Round(value, 1));
+                        if (sensorName.Contains("Core")) computerParameter.CpuFreq = rounded;
 
-                        if (text == "Graphics") computerParameter.GpuFreq = dd2;
+                        if (sensorName == "Graphics") computerParameter.GpuFreq = rounded;
                         //合盘gpu频率
-                        if (text == "Cores") computerParameter.GpuFreq = dd2;
-
-                        index++;
+                        if (sensorName == "Cores") computerParameter.GpuFreq = rounded;
                     }
             }
 
-            sensorType = App.pSDK.GetNumberOfSensors(devInst, (int)SensorDeviceType.SDT_LOAD);
-            deviceTypeOrdinal = 0;
-            for (; deviceTypeOrdinal < sensorType; deviceTypeOrdinal++)
+            sensorCount = App.pSDK.GetNumberOfSensors(devInst, (int)SensorDeviceType.SDT_LOAD);
+            for (var sensorIndex = 0; sensorIndex < sensorCount; sensorIndex++)
             {
-                sensorInfos = App.pSDK.GetSensorInfos(devInst, deviceTypeOrdinal, (int)SensorDeviceType.SDT_LOAD,
-                    ref sensorId, ref text, ref sensorFlags, ref num3, ref minValue, ref maxValue);
+                var found = App.pSDK.GetSensorInfos(devInst, sensorIndex, (int)SensorDeviceType.SDT_LOAD,
+                    ref sensorId, ref sensorName, ref sensorFlags, ref value, ref minValue, ref maxValue);
 
-                if (sensorInfos && Math.Round(num3) >= 0)
+                if (found && Math.Round(value) >= 0)
                 {
-                    var dd2 = Convert.ToString(Math.Round(num3));
-                    if (text == "System Memory") computerParameter.RamUsage = dd2;
+                    var rounded = Convert.ToString(Math.Round(value));
+                    if (sensorName == "System Memory") computerParameter.RamUsage = rounded;
 
-                    if (text == "GPU") computerParameter.GpuUsage = dd2;
-                    if (text.Contains("Activity")) computerParameter.DiskUsage = dd2;
-
-                    index4++;
+                    if (sensorName == "GPU") computerParameter.GpuUsage = rounded;
+                    if (sensorName.Contains("Activity")) computerParameter.DiskUsage = rounded;
                 }
             }
 
-            sensorType = App.pSDK.GetNumberOfSensors(devInst, (int)SensorDeviceType.SDT_POWER);
-            deviceTypeOrdinal = 0;
-            for (; deviceTypeOrdinal < sensorType; deviceTypeOrdinal++)
+            sensorCount = App.pSDK.GetNumberOfSensors(devInst, (int)SensorDeviceType.SDT_POWER);
+            for (var sensorIndex = 0; sensorIndex < sensorCount; sensorIndex++)
             {
-                sensorInfos = App.pSDK.GetSensorInfos(devInst, deviceTypeOrdinal, (int)SensorDeviceType.SDT_POWER,
-                    ref sensorId, ref text, ref sensorFlags, ref num3, ref minValue, ref maxValue);
+                var found = App.pSDK.GetSensorInfos(devInst, sensorIndex, (int)SensorDeviceType.SDT_POWER,
+                    ref sensorId, ref sensorName, ref sensorFlags, ref value, ref minValue, ref maxValue);
 
                 //gpu是空，获取GT1-GT3功耗
-                if (sensorInfos && num3 > 0)
+                if (found && value > 0)
                 {
-                    var dd2 = Convert.ToString(Math.Round(num3, 1));
-                    if (text.Contains("GT")) computerParameter.GpuPower = dd2;
-                    if (text == "Cores") computerParameter.GpuPower = dd2;
-                    index5++;
+                    var rounded = Convert.ToString(Math.Round(value, 1));
+                    if (sensorName.Contains("GT")) computerParameter.GpuPower = rounded;
+                    if (sensorName == "Cores") computerParameter.GpuPower = rounded;
                 }
             }
         }
