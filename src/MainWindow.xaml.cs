@@ -199,7 +199,7 @@ public partial class MainWindow : Window
                 // 721920.
                 var cmd = new pdate_background_cmd_t
                 {
-                    Flag = 1437226410,
+                    Flag = 0x55AA55AA,
                     CmdId = 1,
                     Param = 0,
                     Param1 = 0,
@@ -222,8 +222,8 @@ public partial class MainWindow : Window
                 imgHeader.cf = 4;
                 imgHeader.always_zero = 0;
                 imgHeader.reserved = 0;
-                imgHeader.h = 376;
-                imgHeader.w = 960;
+                imgHeader.h = h;
+                imgHeader.w = w;
                 var header = new byte[4];
                 // The 4-byte image header packs cf into bits 0-4, always_zero into bits 5-7,
                 // reserved into bits 8-9, w into bits 10-20 and h into bits 21-31; with cf=4,
@@ -236,13 +236,12 @@ public partial class MainWindow : Window
                 var buffer = StructToBytes(cmd).ToList();
                 // The header is spliced in at offset 8, right after Flag, CmdId and the three
                 // Param bytes, so it sits ahead of the area field in the start frame.
-                buffer.InsertRange(8, header.ToList());
+                buffer.InsertRange(8, header);
                 _serialPort.Write(buffer.ToArray(), 0, buffer.Count);
                 _serialPort.ReadByte();
                 _serialPort.ReadExisting();
 
                 var bufferSize = 50;
-                var totalSent = 0;
                 // Each chunk packet is an 8-byte type prefix, a 4-byte little-endian offset and up
                 // to 50 data bytes; 721920 bytes give 14439 packets, the last one holding 20
                 // bytes.
@@ -262,11 +261,10 @@ public partial class MainWindow : Window
                     var len = Math.Min(bufferSize, rgb565Data.Length - offset);
                     var dataChunk = new byte[len];
                     Array.Copy(rgb565Data, offset, dataChunk, 0, len);
-                    packet.AddRange(dataChunk.ToArray());
+                    packet.AddRange(dataChunk);
 
                     // 发送数据包
                     _serialPort.Write(packet.ToArray(), 0, packet.Count);
-                    totalSent += len;
                     _serialPort.ReadByte();
                     _serialPort.ReadExisting();
                 }
@@ -290,7 +288,7 @@ public partial class MainWindow : Window
         Console.WriteLine("System is shutting down...");
         var psleepDataCmdT = new psleep_data_cmd_t
         {
-            Flag = 1437226410,
+            Flag = 0x55AA55AA,
             CmdId = 0x0A,
             Param = 0,
             Param1 = 0,
@@ -304,7 +302,7 @@ public partial class MainWindow : Window
     {
         var psleepDataCmdT = new psleep_data_cmd_t
         {
-            Flag = 1437226410,
+            Flag = 0x55AA55AA,
             CmdId = 0x0A,
             Param = 0,
             Param1 = 0,
@@ -317,7 +315,7 @@ public partial class MainWindow : Window
     {
         var psleepDataCmdT = new psleep_data_cmd_t
         {
-            Flag = 1437226410,
+            Flag = 0x55AA55AA,
             CmdId = 0x0B,
             Param = 0,
             Param1 = 0,
@@ -326,7 +324,7 @@ public partial class MainWindow : Window
         WriteToSerialPort(StructToBytes(psleepDataCmdT));
     }
 
-    public void test()
+    public void DisableUSBHub()
     {
         var USBDeviceID = "USB\\VID_1A40&PID_0101\\5&31036E8E&0&2";
         var wmi = new ManagementObjectSearcher("Select * From Win32_USBHub");
@@ -360,7 +358,6 @@ public partial class MainWindow : Window
                     .Get())
                 if (((string)device.GetPropertyValue("DeviceID")).Contains(deviceInstanceId))
                 {
-                    var status = device.GetPropertyValue("Status");
                     device.InvokeMethod("Enable", null);
                     Console.WriteLine("USB设备已禁用");
                 }
@@ -587,25 +584,25 @@ public partial class MainWindow : Window
 
     public void ModeSwitching()
     {
-        var psleepDataCmdT = new List<byte>
+        var packet = new List<byte>
         {
             0xAA, 0x55, 0xAA, 0x55, 0x0D, 0x02, 0x00, 0x00, 0x00
         };
-        WriteToSerialPort(psleepDataCmdT.ToArray());
+        WriteToSerialPort(packet.ToArray());
     }
 
     public void SetBacklight()
     {
-        var psleepDataCmdT = new p_cmd_t
+        var cmd = new p_cmd_t
         {
-            Flag = 1437226410,
+            Flag = 0x55AA55AA,
             CmdId = 12,
             Param = 0,
             Param1 = 0,
             Param2 = 0,
             time = 5000
         };
-        WriteToSerialPort(StructToBytes(psleepDataCmdT));
+        WriteToSerialPort(StructToBytes(cmd));
     }
 
     /// <summary>
@@ -628,7 +625,7 @@ public partial class MainWindow : Window
         }
     }
 
-    public void SetTimout()
+    public void SetTimeout()
     {
     }
 
@@ -785,7 +782,7 @@ public partial class MainWindow : Window
     /// <param name="imageSource">待转换的ImageSource 对象</param>
     public byte[] ImageSourceToByteArray(ImageSource imageSource)
     {
-        var bitmapSource = (BitmapSource)(object)imageSource;
+        var bitmapSource = (BitmapSource)imageSource;
         var encoder = new JpegBitmapEncoder();
         encoder.Frames.Add(BitmapFrame.Create(bitmapSource));
         using (var ms = new MemoryStream())
@@ -809,16 +806,16 @@ public partial class MainWindow : Window
     /// </summary>
     public void switcherMode(string model)
     {
-        var psleepDataCmdT = new List<byte>
+        var packet = new List<byte>
         {
             0xAA, 0x55, 0xAA, 0x55, 0x06, 0x00, 0x00, 0x00
         };
         if (model == "1")
-            psleepDataCmdT = new List<byte>
+            packet = new List<byte>
             {
                 0xAA, 0x55, 0xAA, 0x55, 0x06, 0x01, 0x00, 0x00
             };
-        WriteToSerialPort(psleepDataCmdT.ToArray());
+        WriteToSerialPort(packet.ToArray());
     }
 
     /// <summary>
@@ -871,7 +868,7 @@ public partial class MainWindow : Window
 
                         var cmd = new pdate_background_cmd_t
                         {
-                            Flag = 1437226410,
+                            Flag = 0x55AA55AA,
                             CmdId = 5,
                             Param = 0,
                             Param1 = 0,
@@ -884,8 +881,8 @@ public partial class MainWindow : Window
                         imgHeader.cf = 4;
                         imgHeader.always_zero = 0;
                         imgHeader.reserved = 0;
-                        imgHeader.h = 376;
-                        imgHeader.w = 960;
+                        imgHeader.h = h;
+                        imgHeader.w = w;
                         var header = new byte[4];
                         header[0] = (byte)(imgHeader.cf | (imgHeader.always_zero << 5) | (imgHeader.reserved << 8));
                         header[1] = (byte)((imgHeader.reserved >> 2) | (imgHeader.w << 2));
@@ -894,7 +891,7 @@ public partial class MainWindow : Window
 
                         //发送start帧
                         var buffer = StructToBytes(cmd).ToList();
-                        buffer.InsertRange(8, header.ToList());
+                        buffer.InsertRange(8, header);
                         if (_serialPort != null && _serialPort.IsOpen)
                         {
                             _serialPort.Write(buffer.ToArray(), 0, buffer.Count);
@@ -911,7 +908,6 @@ public partial class MainWindow : Window
                         // Slideshow chunks carry 47 data bytes instead of 50, so 721920 bytes take
                         // 15360 packets, the last one holding 15 bytes.
                         var bufferSize = 47;
-                        var totalSent = 0;
                         for (var offset = 0; offset < rgb565Data.Length; offset += bufferSize)
                         {
                             // 构建写入数据包
@@ -926,13 +922,12 @@ public partial class MainWindow : Window
                             var len = Math.Min(bufferSize, rgb565Data.Length - offset);
                             var dataChunk = new byte[len];
                             Array.Copy(rgb565Data, offset, dataChunk, 0, len);
-                            packet.AddRange(dataChunk.ToArray());
+                            packet.AddRange(dataChunk);
 
                             // 发送数据包
                             if (_serialPort != null && _serialPort.IsOpen)
                             {
                                 _serialPort.Write(packet.ToArray(), 0, packet.Count);
-                                totalSent += len;
                                 _serialPort.ReadByte();
                                 _serialPort.ReadExisting();
                             }
@@ -980,10 +975,9 @@ public partial class MainWindow : Window
                         (Settings.Default.GpuFanTog ? "1" : "0") +
                         (Settings.Default.RamFreqTog ? "1" : "0") + (Settings.Default.RamTempTog ? "1" : "0") +
                         (Settings.Default.DiskTempTog ? "1" : "0");
-        var arr1 = switchTft.ToCharArray();
-        Array.Reverse(arr1);
-        var str = new string(arr1);
-        return str;
+        var chars = switchTft.ToCharArray();
+        Array.Reverse(chars);
+        return new string(chars);
     }
 
     /// <summary>
@@ -995,7 +989,7 @@ public partial class MainWindow : Window
         var times = DateTime.Now;
         var cmd = new p_data_cmd_t
         {
-            Flag = 1437226410,
+            Flag = 0x55AA55AA,
             CmdId = 4,
             Param = 0,
             Param1 = 0,
@@ -1042,7 +1036,7 @@ public partial class MainWindow : Window
     {
         WriteToSerialPort(StructToBytes(new pdate_data_cmd_t
         {
-            Flag = 1437226410,
+            Flag = 0x55AA55AA,
             CmdId = 3,
             Param = 0,
             Param1 = 0,
@@ -1164,11 +1158,11 @@ public partial class MainWindow : Window
     {
         try
         {
-            var x = int.Parse((sender as Button)!.CommandParameter.ToString()!);
-            if (x == 1) WindowState = WindowState.Minimized;
+            var command = int.Parse((sender as Button)!.CommandParameter.ToString()!);
+            if (command == 1) WindowState = WindowState.Minimized;
             // Exit order: stop the slideshow, stop and destroy the SDK, turn the screen off, then
             // shut down.
-            if (x == 2)
+            if (command == 2)
             {
                 th?.Abort();
                 App._shouldStop = true;
@@ -1180,24 +1174,24 @@ public partial class MainWindow : Window
                 System.Windows.Application.Current.Shutdown();
             }
 
-            if (x == 3 && XC.Content.GetType() != typeof(HardwareCheck))
+            if (command == 3 && XC.Content.GetType() != typeof(HardwareCheck))
             {
                 var hardwareCheck = new HardwareCheck();
                 XC.Content = hardwareCheck;
                 display = hardwareCheck.SetUIValue;
             }
 
-            if (x == 4 && XC.Content.GetType() != typeof(HandwareInfo)) XC.Content = new HandwareInfo();
+            if (command == 4 && XC.Content.GetType() != typeof(HandwareInfo)) XC.Content = new HandwareInfo();
 
             // The screen-settings page reuses one TFT instance, so its state is kept between
             // visits.
-            if (x == 5 && XC.Content.GetType() != typeof(TFT)) XC.Content = tft;
+            if (command == 5 && XC.Content.GetType() != typeof(TFT)) XC.Content = tft;
 
-            if (x == 6 && XC.Content.GetType() != typeof(ElePhoto)) XC.Content = new ElePhoto();
+            if (command == 6 && XC.Content.GetType() != typeof(ElePhoto)) XC.Content = new ElePhoto();
 
-            if (x == 7 && XC.Content.GetType() != typeof(DiyBackgroud)) XC.Content = new DiyBackgroud();
+            if (command == 7 && XC.Content.GetType() != typeof(DiyBackgroud)) XC.Content = new DiyBackgroud();
 
-            if (x == 8 && XC.Content.GetType() != typeof(SystemSetting)) XC.Content = new SystemSetting();
+            if (command == 8 && XC.Content.GetType() != typeof(SystemSetting)) XC.Content = new SystemSetting();
         }
         catch (Exception ex)
         {
@@ -1371,7 +1365,7 @@ public partial class MainWindow : Window
     /// </summary>
     private string GetDeviceId(string portName, string vid)
     {
-        var vid1 = "";
+        var deviceId = "";
         try
         {
             var usbRegKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Enum\USB");
@@ -1388,7 +1382,7 @@ public partial class MainWindow : Window
                                 var devicePath = pidRegKey.Name;
                                 if (!string.IsNullOrEmpty(devicePath))
                                     if (devicePath.Contains(vid))
-                                        vid1 = pidKey;
+                                        deviceId = pidKey;
                             }
                         }
                 }
@@ -1397,7 +1391,7 @@ public partial class MainWindow : Window
         {
         }
 
-        return vid1;
+        return deviceId;
     }
 
     /// <summary>
