@@ -76,13 +76,13 @@ namespace MiniScreenProject.UserCtrl
 
         public byte[] ImageSourceToByteArray(ImageSource imageSource)
         {
-            var BitmapSource = (BitmapSource)imageSource;
+            var bitmapSource = (BitmapSource)imageSource;
 
             // 创建一个 JPEG 编码器
             var encoder = new JpegBitmapEncoder();
 
             // 添加 BitmapSource 到编码器
-            encoder.Frames.Add(BitmapFrame.Create(BitmapSource));
+            encoder.Frames.Add(BitmapFrame.Create(bitmapSource));
 
             // 将编码器的输出保存到 MemoryStream
             using (var memoryStream = new MemoryStream())
@@ -266,14 +266,14 @@ namespace MiniScreenProject.UserCtrl
                             };
 
 
-                            var list = new List<byte>
+                            var startPacket = new List<byte>
                                 { 0xAA, 0x55, 0xAA, 0x55, 0x02, 0x00, 0x00, 0x00, 0x00 };
 
                             // This 9-byte packet opens the transfer, and the device must
                             // acknowledge it before the header is sent. The end packet at the
                             // bottom differs only in its sixth byte (0x01). Each reply is read
                             // whole; one that does not come within the port's ReadTimeout throws.
-                            MainWindow._serialPort.Write(list.ToArray(), 0, list.Count);
+                            MainWindow._serialPort.Write(startPacket.ToArray(), 0, startPacket.Count);
                             MainWindow._serialPort.ReadByte();
                             MainWindow._serialPort.ReadExisting();
 
@@ -306,7 +306,7 @@ namespace MiniScreenProject.UserCtrl
 
                             // Offset 8 puts the 4 header bytes after the four single-byte
                             // fields and before area, so 16 bytes go out.
-                            data.InsertRange(8, bytes.ToList());
+                            data.InsertRange(8, bytes);
 
                             // 发送数据到设备
                             MainWindow._serialPort.Write(data.ToArray(), 0, data.Count);
@@ -325,16 +325,16 @@ namespace MiniScreenProject.UserCtrl
 
                                 // Each packet carries the byte offset of its chunk as 4 bytes
                                 // in machine byte order, after the 8-byte prefix.
-                                var a = BitConverter.GetBytes(i);
+                                var offsetBytes = BitConverter.GetBytes(i);
 
-                                imagePacket.AddRange(a);
+                                imagePacket.AddRange(offsetBytes);
 
                                 var size = Math.Min(packetSize, rgbArray.Length - i);
 
-                                var newArray = new byte[size];
-                                Array.Copy(rgbArray, i, newArray, 0, size);
+                                var dataChunk = new byte[size];
+                                Array.Copy(rgbArray, i, dataChunk, 0, size);
 
-                                imagePacket.AddRange(newArray.ToArray());
+                                imagePacket.AddRange(dataChunk);
 
                                 // 发送数据到设备
                                 MainWindow._serialPort.Write(imagePacket.ToArray(), 0, imagePacket.Count);

@@ -32,7 +32,7 @@ namespace MiniScreenProject.UserCtrl
     {
         #region 变量区域
         /// <summary>
-        /// Path of the image that sendPicture reads; SeclectFolder sets it before each call.
+        /// Path of the image that sendPicture reads; SelectFolder sets it before each call.
         /// </summary>
         private string ImgPath = "";
         /// <summary>
@@ -132,8 +132,8 @@ namespace MiniScreenProject.UserCtrl
         /// </summary>
         private void Handle(object sender, RoutedEventArgs e)
         {
-            int index = int.Parse((sender as Button).CommandParameter.ToString());
-            if (index == 1)
+            int command = int.Parse((sender as Button).CommandParameter.ToString());
+            if (command == 1)
             {
                 OpenFileDialog fileDialog = new OpenFileDialog()//openfiledia实例化一个弹出式窗口
                 {
@@ -153,7 +153,6 @@ namespace MiniScreenProject.UserCtrl
                             return;
                         }
                     }
-                    string filename = fileDialog.FileName;//获得文件路径
                     Img.Visibility = Visibility.Collapsed; Img2.Visibility = Visibility.Visible;
                     foreach (string path in fileNames)
                     {
@@ -179,7 +178,7 @@ namespace MiniScreenProject.UserCtrl
                     currentIndex = 0;
                 }
             }
-            if (index == 2)
+            if (command == 2)
             {
                 // Saving is refused while album mode is on.
                 if (ElePhotoTog.IsChecked == true)
@@ -239,7 +238,6 @@ namespace MiniScreenProject.UserCtrl
                                     File.Copy(image, destFile, true); // 将图片文件拷贝到文件夹中
                             }
                         }
-                        folderPath1 = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "temp");
                         string[] paths = Directory.GetFiles(folderPath1, "*.jpg");
 
                         // Reloading from disk makes the preview cycle the copies in temp.
@@ -359,10 +357,10 @@ namespace MiniScreenProject.UserCtrl
             }
         }
         //图片路径赋值
-        public void SeclectFolder()
+        public void SelectFolder()
         {
             // Sending requires an open serial port.
-            if (MainWindow._serialPort == null || !MainWindow._serialPort.IsOpen) { System.Windows.MessageBox.Show("设备未连接，请连接后再试！"); return; };
+            if (MainWindow._serialPort == null || !MainWindow._serialPort.IsOpen) { System.Windows.MessageBox.Show("设备未连接，请连接后再试！"); return; }
             System.Windows.Forms.FolderBrowserDialog openFileDialog = new System.Windows.Forms.FolderBrowserDialog();
             if (openFileDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
@@ -410,7 +408,7 @@ namespace MiniScreenProject.UserCtrl
             Img2.Source = null;
             System.Windows.Media.ImageBrush brush = new System.Windows.Media.ImageBrush();
             brush.ImageSource = new BitmapImage(new Uri(this.ImgPath, UriKind.Absolute));
-            System.Drawing.Bitmap bp1;
+            System.Drawing.Bitmap bitmap;
             var imageSource = brush.ImageSource as BitmapImage;
             if (imageSource != null)
             {
@@ -423,7 +421,7 @@ namespace MiniScreenProject.UserCtrl
                     // The copy is taken while the stream is still open, since a Bitmap reads from
                     // its stream for as long as it lives.
                     using (System.Drawing.Bitmap saved = new System.Drawing.Bitmap(stream))
-                        bp1 = new System.Drawing.Bitmap(saved);
+                        bitmap = new System.Drawing.Bitmap(saved);
                 }
             }
             else
@@ -431,8 +429,8 @@ namespace MiniScreenProject.UserCtrl
                 System.Windows.MessageBox.Show("设置保存失败，图像未转换成功！");
                 return;
             }
-            byte[] imageData = GetRGB565ByteArray(bp1);
-            bp1.Dispose();
+            byte[] imageData = GetRGB565ByteArray(bitmap);
+            bitmap.Dispose();
             uint imageWidth = 960;
             uint imageHeight = 376;
             pdate_background_cmd_t mybackground = new pdate_background_cmd_t()
@@ -442,7 +440,7 @@ namespace MiniScreenProject.UserCtrl
                 Param = 0,
                 Param1 = 0,
                 Param2 = 0,
-                area = (uint)(imageWidth * imageHeight * 2),
+                area = imageWidth * imageHeight * 2,
             };
             // Command 0x02 with parameter 0 goes first. Any reply byte lets it continue, and the
             // reply content is not checked.
@@ -456,12 +454,12 @@ namespace MiniScreenProject.UserCtrl
                 cf = 0x04,
                 always_zero = 0x00,
                 reserved = 0x00,
-                h = 376,
-                w = 960
+                h = imageHeight,
+                w = imageWidth
             };
             // Bit layout: cf in bits 0–4, always_zero in 5–7, reserved from 8, w in bits 10–20,
             // and h in bits 21–31. For cf 4, w 960 and h 376 this gives 04 00 0F 2F.
-            var datas = new byte[4]
+            var headerBytes = new byte[4]
             {
                 (byte)(header.cf | (header.always_zero << 5) | (header.reserved << 8)),
                 (byte)((header.reserved >> 2) | (header.w << 2)),
@@ -473,7 +471,7 @@ namespace MiniScreenProject.UserCtrl
 
 
             // The 4 header bytes go between Param2 and area, making a 16-byte frame.
-            message.InsertRange(8, datas.ToList());
+            message.InsertRange(8, headerBytes);
 
             // Each write blocks the calling thread until some reply arrives, which is read whole;
             // with none within the port's ReadTimeout, ReadByte throws.
@@ -484,21 +482,19 @@ namespace MiniScreenProject.UserCtrl
             // A chunk frame is 8 lead bytes, a 4-byte offset and up to 59 data bytes, so 71 at
             // most. 721,920 bytes take 12,236 chunks, and the last one holds 55 bytes.
             int buf_len = 59;//数据长度
-            int send_pos = 0;//已传输个数
             for (int offset = 0; offset < imageData.Length; offset += buf_len)
             {
-                var images = new List<byte>() { 0xaa, 0x55, 0xaa, 0x55, 0x07, 0x00, 0x00, 0x00 };
+                var packet = new List<byte>() { 0xaa, 0x55, 0xaa, 0x55, 0x07, 0x00, 0x00, 0x00 };
                 // This is the byte offset into the pixel data, not the chunk number, written
                 // little-endian.
-                var A = BitConverter.GetBytes(offset);
-                images.AddRange(A);
-                int bytesRead = Math.Min(buf_len, imageData.Length - offset);
-                byte[] buffer = new byte[bytesRead];
-                Array.Copy(imageData, offset, buffer, 0, bytesRead);
-                images.AddRange(buffer.ToArray());
-                MainWindow._serialPort.Write(images.ToArray(), 0, images.Count);
+                var offsetBytes = BitConverter.GetBytes(offset);
+                packet.AddRange(offsetBytes);
+                int len = Math.Min(buf_len, imageData.Length - offset);
+                byte[] buffer = new byte[len];
+                Array.Copy(imageData, offset, buffer, 0, len);
+                packet.AddRange(buffer);
+                MainWindow._serialPort.Write(packet.ToArray(), 0, packet.Count);
                 Thread.Sleep(1);
-                send_pos += bytesRead;
                 // The next chunk is sent only after the device answers this one.
                 MainWindow._serialPort.ReadByte();
                 MainWindow._serialPort.ReadExisting();

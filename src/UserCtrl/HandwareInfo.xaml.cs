@@ -116,7 +116,6 @@ namespace MiniScreenProject.UserCtrl
                     C7.Text = param[6];
                     C8.Text = param[7];
                 }));
-                return;
             });
             thread.Start();
         }
