@@ -25,7 +25,7 @@ public class FrameTests
     {
         var bytes = Marshalled(new pdate_data_cmd_t
         {
-            Flag = 1437226410,
+            Flag = 0x55AA55AA,
             CmdId = 3,
             CpuTemp = 52,
             CpuFreq = 3600,
@@ -49,7 +49,7 @@ public class FrameTests
         var time = new DateTime(2026, 12, 14, 10, 46, 35);
         var bytes = Marshalled(new p_data_cmd_t
         {
-            Flag = 1437226410,
+            Flag = 0x55AA55AA,
             CmdId = 4,
             year = (ushort)time.Year,
             month = (char)time.Month,
